@@ -130,7 +130,7 @@ namespace Symphony.AddPagesPlugin
         int numOfPages = reader.NumberOfPages;
         // New pages copy the size and rotation of the current last page.
         Rectangle rect = reader.GetPageSizeWithRotation(numOfPages);
-        Color color = new Color(Properties.Settings.Default.FontColor);
+        BaseColor color = new BaseColor(Properties.Settings.Default.FontColor);
 
         //Append pages sized like the last page
         for (int i = numOfPages + 1; i <= numOfPages + num; i++)
@@ -202,7 +202,7 @@ namespace Symphony.AddPagesPlugin
         var phrases = CustomPhrase.ParseCollection(this.dipTemplates[this.comboTemplates.SelectedValue.ToString()]).ToList();
         logger.Trace("Phrases: {0}", phrases.Count);
 
-        Color color = new Color(Properties.Settings.Default.FontColor);
+        BaseColor color = new BaseColor(Properties.Settings.Default.FontColor);
 
         // The template PDF is imported num times, so a template with 2 pages and num 3 adds 6
         // pages.

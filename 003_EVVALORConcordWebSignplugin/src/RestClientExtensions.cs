@@ -87,7 +87,7 @@ namespace EVVALOR.Concord.WebSign.plugin
             }catch (Exception ex)
             {
                 logger.Error(ex);
-                logger.Info(response.Content != null && response.Content.Length > 64 ? response.Content.Remove(0, 64) : response.Content);
+                logger.Info(response.Content != null && response.Content.Length > 64 ? response.Content.Substring(0, 64) : response.Content);
             }
 
             return "Unknown error, response status: " + response.StatusDescription;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
-using Ixnemex.Concord.EE.IExtensions;
+using Wondernet.Concord.EE.IExtensions;
 using RestSharp;
 using System.Windows;
 using System.IO;

@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using Ixnemex.Concord.EE.IExtensions;
+using Wondernet.Concord.EE.IExtensions;
 using Newtonsoft.Json;
 using RestSharp;
 namespace EVVALOR.Concord.WebSign.plugin
