@@ -1,4 +1,4 @@
-// Replacement for the two PDFBox classes that part 001 calls, with their names and members; the
+// Replacement for the two PDFBox classes that Save & Send calls, with their names and members; the
 // text is read by PdfPig.
 using System.Linq;
 using UglyToad.PdfPig;
