@@ -60,7 +60,7 @@ namespace EVVALOR.Concord.WebSign.plugin
         {
             logger.Trace("=> 'OkButton_Click()'");
 
-            WaitCursor curser = new WaitCursor();
+            WaitCursor cursor = new WaitCursor();
             try
             {
                 if (CheckValidCredentials())
@@ -82,7 +82,7 @@ namespace EVVALOR.Concord.WebSign.plugin
                 else
                 {
                     CredentialsStatus = CredentialsStatus.Invalid;
-                    curser.Dispose();
+                    cursor.Dispose();
                     MessageBox.Show("Invalid username or password", "Credentials", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
@@ -96,7 +96,7 @@ namespace EVVALOR.Concord.WebSign.plugin
             }
             finally
             {
-                curser?.Dispose();
+                cursor?.Dispose();
             }
         }
 

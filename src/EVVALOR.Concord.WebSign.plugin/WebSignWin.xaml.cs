@@ -170,7 +170,7 @@ namespace EVVALOR.Concord.WebSign.plugin
                 });
             }
 
-            WaitCursor curser = new WaitCursor();
+            WaitCursor cursor = new WaitCursor();
             try
             {
                 // 1. send the pdf 'api/DocFile'
@@ -234,21 +234,21 @@ namespace EVVALOR.Concord.WebSign.plugin
                             // The wait cursor is restored before the dialog so the message box
                             // does not show a busy cursor. Calling Dispose again in finally is
                             // harmless because it only reassigns the previous cursor.
-                            curser.Dispose();
+                            cursor.Dispose();
                             MessageBox.Show("Failed to send signer notification through WebSign server. Error: " + response.GetErrorMessage(),
                                     "WebSigner Error", MessageBoxButton.OK, MessageBoxImage.Error);
                         }
                     }
                     else
                     {
-                        curser.Dispose();
+                        cursor.Dispose();
                         MessageBox.Show("Failed to uplaod signatures position to WebSign server. Error: " + response.GetErrorMessage(),
                                     "WebSigner Error", MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                 }
                 else
                 {
-                    curser.Dispose();
+                    cursor.Dispose();
                     MessageBox.Show("Failed to uplaod PDF document to WebSign server. Error: " + response.GetErrorMessage(),
                                 "WebSigner Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
@@ -259,13 +259,13 @@ namespace EVVALOR.Concord.WebSign.plugin
             catch (Exception ex)
             {
                 logger.Error(ex);
-                curser.Dispose();
+                cursor.Dispose();
                 MessageBox.Show("Failed to uplaod PDF document to WebSign server. Error: " + ex.Message,
                     "WebSign Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             finally
             {
-                curser.Dispose();
+                cursor.Dispose();
             }
 
            

@@ -25,7 +25,7 @@ namespace Symphony.AddPagesPlugin
     /// Maps each template name to its phrase lines of the form "x:y|text". The empty-string key
     /// holds lines that appear before any name.
     /// </summary>
-    IDictionary<string, List<string>> dipTemplates = new Dictionary<string, List<string>>();
+    IDictionary<string, List<string>> templatePhrases = new Dictionary<string, List<string>>();
 
     static AddPagesControl()
     {
@@ -48,7 +48,7 @@ namespace Symphony.AddPagesPlugin
 
       // The empty key is always added first, so index 0 of the combo is always the unnamed group
       // even when it has no phrases.
-      this.dipTemplates.Add(key, new List<string>());
+      this.templatePhrases.Add(key, new List<string>());
 
       foreach (var value in templates)
       {
@@ -56,16 +56,16 @@ namespace Symphony.AddPagesPlugin
         {
           // A name that repeats later keeps collecting lines under its first entry instead of
           // throwing on a duplicate Add.
-          if (this.dipTemplates.ContainsKey(key))
-            this.dipTemplates[key].Add(value);
+          if (this.templatePhrases.ContainsKey(key))
+            this.templatePhrases[key].Add(value);
           else
-            this.dipTemplates.Add(key, new List<string> { value });
+            this.templatePhrases.Add(key, new List<string> { value });
         }
         else
           key = value;
       }
 
-      foreach (var k in this.dipTemplates.Keys)
+      foreach (var k in this.templatePhrases.Keys)
         this.comboTemplates.Items.Add(k);
 
       this.comboTemplates.SelectedIndex = 0;
@@ -143,7 +143,7 @@ namespace Symphony.AddPagesPlugin
 
           over.SetColorFill(color);
 
-          foreach (var phrase in CustomPhrase.ParseCollection(this.dipTemplates[this.comboTemplates.SelectedValue.ToString()]).ToList())
+          foreach (var phrase in CustomPhrase.ParseCollection(this.templatePhrases[this.comboTemplates.SelectedValue.ToString()]).ToList())
             ColumnText.ShowTextAligned(over, 0, phrase.Phrase, phrase.X, phrase.Y, 0);
         }
 
@@ -199,7 +199,7 @@ namespace Symphony.AddPagesPlugin
         reader.Close();
 
         // Phrases are parsed once and then stamped onto every page copied from the template.
-        var phrases = CustomPhrase.ParseCollection(this.dipTemplates[this.comboTemplates.SelectedValue.ToString()]).ToList();
+        var phrases = CustomPhrase.ParseCollection(this.templatePhrases[this.comboTemplates.SelectedValue.ToString()]).ToList();
         logger.Trace("Phrases: {0}", phrases.Count);
 
         BaseColor color = new BaseColor(Properties.Settings.Default.FontColor);

@@ -36,7 +36,7 @@ namespace sytaRel.SaveNSendPlugin
         {
             this.InitializeComponent();
 
-            this.btnConrent.Text = Properties.Settings.Default.ButtonText;
+            this.btnContent.Text = Properties.Settings.Default.ButtonText;
         }
 
         public Panel Container => itemPanel;
@@ -110,9 +110,9 @@ namespace sytaRel.SaveNSendPlugin
 
                 if (Properties.Settings.Default.EmailSentPrompt)
                 {
-                    var messageExceptionMSG = $"تم إرسال المستند بنجاح عبر البريد الإلكتروني إلى {Environment.NewLine}{email}";
+                    var message = $"تم إرسال المستند بنجاح عبر البريد الإلكتروني إلى {Environment.NewLine}{email}";
 
-                    MessageBox.Show(Application.Current.MainWindow, messageExceptionMSG, "Save&Send Plugin",
+                    MessageBox.Show(Application.Current.MainWindow, message, "Save&Send Plugin",
                             MessageBoxButton.OK, MessageBoxImage.Information);
                 }
             }
