@@ -281,7 +281,7 @@ namespace EVVALOR.Concord.WebSign.plugin
             logger.Trace(() => $"signaturesInfo count: {signaturesInfo?.Count()}");
             foreach (var si in signaturesInfo.Where(si => !si.IsSigned))
             {
-                SigPosition sigobj = new SigPosition()
+                yield return new SigPosition()
                 {
                     PageNumber = si.PageNumber,
                     X = (float)si.Position.X,
@@ -289,7 +289,6 @@ namespace EVVALOR.Concord.WebSign.plugin
                     Width = (float)si.Position.Width,
                     Height = (float)si.Position.Height
                 };
-                yield return sigobj;
             }
         }
 
@@ -305,7 +304,7 @@ namespace EVVALOR.Concord.WebSign.plugin
             if (elementsInfo == null) { yield break; }
             foreach (var el in elementsInfo.Where(el => el.ElementType == ElementInfo.ElenentInfoType.Image_WithoutFile && !el.Filled))
             {
-                ImagePosition imgobj = new ImagePosition()
+                yield return new ImagePosition()
                 {
                     PageNumber = el.PageNumber,
                     X = (float)el.Position.X,
@@ -313,7 +312,6 @@ namespace EVVALOR.Concord.WebSign.plugin
                     Width = (float)el.Position.Width,
                     Height = (float)el.Position.Height
                 };
-                yield return imgobj;
             }
         }
         private void Window_Unloaded(object sender, RoutedEventArgs e)
@@ -347,7 +345,7 @@ namespace EVVALOR.Concord.WebSign.plugin
         {
             try
             {
-                var addr = new System.Net.Mail.MailAddress(candidate);
+                new System.Net.Mail.MailAddress(candidate);
                 return true;
             }
             catch (FormatException)

@@ -144,7 +144,7 @@ namespace Symphony.AddPagesPlugin
           over.SetColorFill(color);
 
           foreach (var phrase in CustomPhrase.ParseCollection(this.templatePhrases[this.comboTemplates.SelectedValue.ToString()]).ToList())
-            ColumnText.ShowTextAligned(over, 0, phrase.Phrase, phrase.X, phrase.Y, 0);
+            ColumnText.ShowTextAligned(over, Element.ALIGN_LEFT, phrase.Phrase, phrase.X, phrase.Y, 0);
         }
 
         pdfStamper.Close();
@@ -221,7 +221,7 @@ namespace Symphony.AddPagesPlugin
             over.SetColorFill(color);
 
             foreach (var phrase in phrases)
-              ColumnText.ShowTextAligned(over, 0, phrase.Phrase, phrase.X, phrase.Y, 0);
+              ColumnText.ShowTextAligned(over, Element.ALIGN_LEFT, phrase.Phrase, phrase.X, phrase.Y, 0);
 
             // The stamped text is applied to the imported page before it is added.
             stamp.AlterContents();

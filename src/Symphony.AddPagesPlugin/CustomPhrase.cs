@@ -12,7 +12,7 @@ namespace Symphony.AddPagesPlugin
     /// Matches "x:y|text". Singleline lets the text part span line breaks, and only integer
     /// coordinates are accepted.
     /// </summary>
-    static readonly Regex regex = new Regex(@"(\d+):(\d+)\|(.*)", System.Text.RegularExpressions.RegexOptions.Singleline);
+    static readonly Regex regex = new Regex(@"(\d+):(\d+)\|(.*)", RegexOptions.Singleline);
     /// <summary>
     /// Helvetica with CP1252 encoding and no embedding is used, so characters outside that code
     /// page may not render.
@@ -44,7 +44,7 @@ namespace Symphony.AddPagesPlugin
         this.X = float.Parse(match.Groups[1].Value);
         this.Y = float.Parse(match.Groups[2].Value);
 
-        this.Phrase = new Phrase(match.Groups[3].Value, new iTextSharp.text.Font(CustomPhrase.bf, Properties.Settings.Default.FontSize));
+        this.Phrase = new Phrase(match.Groups[3].Value, new Font(CustomPhrase.bf, Properties.Settings.Default.FontSize));
       }
     }
 

@@ -192,7 +192,7 @@ namespace sytaRel.SaveNSendPlugin
 
             // The listing is lazy, so each Any call below enumerates the folder again and sees its
             // current contents.
-            var folderFiles = (new DirectoryInfo(folder)).EnumerateFiles("*" + ext, System.IO.SearchOption.TopDirectoryOnly);
+            var folderFiles = (new DirectoryInfo(folder)).EnumerateFiles("*" + ext, SearchOption.TopDirectoryOnly);
 
             string copyFileName = null;
             for (int i = 1; i < 1000; i++)
@@ -204,9 +204,7 @@ namespace sytaRel.SaveNSendPlugin
                     return copyFileName;
             }
 
-            var tmpFileName = $"{origFileNameWithoutExt}_{Guid.NewGuid()}{ext}";
-
-            return tmpFileName;
+            return $"{origFileNameWithoutExt}_{Guid.NewGuid()}{ext}";
         }
 
         /// <summary>
@@ -276,7 +274,7 @@ namespace sytaRel.SaveNSendPlugin
 
             try
             {
-                var addr = new System.Net.Mail.MailAddress(email);
+                var addr = new MailAddress(email);
                 return addr.Address == validEmail;
             }
             catch
