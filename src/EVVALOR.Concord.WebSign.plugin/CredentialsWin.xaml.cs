@@ -111,8 +111,9 @@ namespace EVVALOR.Concord.WebSign.plugin
                 var request = new RestRequest("api/IsAuthorized", Method.GET);
 
                 // Uses this window's RequestWebSignToken, so the token comes from the typed
-                // username and password, not the stored ones. A token already cached is reused
-                // first.
+                // username and password, not the stored ones. A token already cached is dropped
+                // first, so it cannot pass a wrong login.
+                RestClientExtensions.ClearToken();
                 var response = client.ExecuteAuthorizedRequest(request, RequestWebSignToken);
 
                 logger.Debug("<= 'CheckValidCredentials()', response.StatusCode: {0}", response.StatusCode);

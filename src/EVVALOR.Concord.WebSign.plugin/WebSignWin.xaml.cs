@@ -159,12 +159,13 @@ namespace EVVALOR.Concord.WebSign.plugin
                 // unique in storage.
                 previousSigners[txtFullName.Text.Trim()] = txtEmail.Text.Trim() + "|" + txtMobile.Text.Trim();
                 // Settings are saved on a worker thread while the UI loop keeps running. The
-                // StringCollection is rebuilt from the dictionary so the list is stored sorted by
-                // name.
+                // entries are copied here, sorted by name, so a later click cannot change the
+                // dictionary while the worker reads it.
+                var entries = previousSigners.Select(ps => ps.Key + "|" + ps.Value).ToArray();
                 Task.Run(() =>
                 {
                     var col = new StringCollection();
-                    col.AddRange(previousSigners.Select(ps => ps.Key + "|" + ps.Value).ToArray());
+                    col.AddRange(entries);
                     Properties.Settings.Default.PreviousSigners = col;
                     Properties.Settings.Default.Save();
                 });
@@ -217,10 +218,10 @@ namespace EVVALOR.Concord.WebSign.plugin
                         if (response.IsSuccessful)
                         {
                             // 4. copy direct sign url to clipboard
-                            if (chkCopyUrl.IsChecked == true)
+                            // signDirectUrl comes from the step 1 response and is null if the
+                            // server omitted it; then nothing is copied.
+                            if (chkCopyUrl.IsChecked == true && !string.IsNullOrEmpty(signDirectUrl))
                             {
-                                // signDirectUrl comes from the step 1 response and can be empty if
-                                // the server omitted it.
                                 Clipboard.SetDataObject(signDirectUrl);
                                 MessageBox.Show("PDF document was successfully sent for signing through WebSign server, Direct usage link has been copied to the clipboard",
                                     "WebSign", MessageBoxButton.OK, MessageBoxImage.Information);

@@ -177,6 +177,8 @@ namespace Symphony.AddPagesPlugin
 
       var outputStream = new MemoryStream();
       PdfCopy pdfCopy = null;
+      PdfReader reader = null;
+      var merged = false;
 
       try
       {
@@ -184,7 +186,7 @@ namespace Symphony.AddPagesPlugin
         
         document.Open();
 
-        PdfReader reader = new PdfReader(pdfPath);
+        reader = new PdfReader(pdfPath);
         reader.ConsolidateNamedDestinations();
 
         for (int i = 1; i <= reader.NumberOfPages; i++)
@@ -234,19 +236,24 @@ namespace Symphony.AddPagesPlugin
 
           reader.Close();
         }
+
+        merged = true;
       }
       catch (Exception ex)
       {
         logger.Error(ex);
+        MessageBox.Show(Application.Current.MainWindow, "Failed to add pages. Error: " + ex.Message, "App Pages Plugin", MessageBoxButton.OK, MessageBoxImage.Error);
       }
       finally
       {
         pdfCopy?.Close();
         document?.Close();
+        reader?.Close();
 
-        // The file is written in finally, so it is replaced with whatever the output stream holds
-        // even after an error has been logged.
-        File.WriteAllBytes(pdfPath, outputStream.ToArray());
+        // The file is replaced only when every page was merged; after an error it is left as it
+        // was.
+        if (merged)
+          File.WriteAllBytes(pdfPath, outputStream.ToArray());
         outputStream?.Dispose();
       }
     }
